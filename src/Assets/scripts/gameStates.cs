@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum gameStates
+{
+	playing,
+	gameOver,
+	gameWon
+}
