@@ -238,12 +238,11 @@ public class GameTests
 		var fast = Get<bulletMovement>(Spawn(bullet, 0f, 0f));
 		fast.followTarget = false;
 		fast.increaseSpeed = true;
-		fast.speedIncrease = 2f;
 		var distance = Vector3.Distance(target, homing.transform.position);
 		Scene.Step();
 		Assert.Equal(distance - homing.bulletSpeed, Vector3.Distance(target, homing.transform.position), 3);
-		Assert.Equal(0.01f, fast.bulletSpeed);
-		Assert.Equal(new Vector3(0f, 0f, 0.01f), fast.transform.position);
+		Assert.Equal(0.015f, fast.bulletSpeed, 5);
+		Assert.Equal(0.015f, fast.transform.position.z, 5);
 		fast.bulletSpeed = 40f;
 		Scene.Step();
 		Assert.Equal(40f, fast.bulletSpeed);

@@ -34,7 +34,7 @@ public class bulletMovement : MonoBehaviour
 		}
 		if (increaseSpeed && !(bulletSpeed >= maxSpeed))
 		{
-			bulletSpeed *= speedIncrease;
+			bulletSpeed += speedIncrease;
 		}
 		base.transform.Translate(Vector3.forward * bulletSpeed);
 	}
