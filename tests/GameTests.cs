@@ -241,8 +241,8 @@ public class GameTests
 		var distance = Vector3.Distance(target, homing.transform.position);
 		Scene.Step();
 		Assert.Equal(distance - homing.bulletSpeed, Vector3.Distance(target, homing.transform.position), 3);
-		Assert.Equal(0.015f, fast.bulletSpeed, 5);
-		Assert.Equal(0.015f, fast.transform.position.z, 5);
+		Assert.Equal(0.015f, fast.bulletSpeed);
+		Assert.Equal(new Vector3(0f, 0f, 0.015f), fast.transform.position);
 		fast.bulletSpeed = 40f;
 		Scene.Step();
 		Assert.Equal(40f, fast.bulletSpeed);
