@@ -117,7 +117,7 @@ public class droneFlyCtrl : MonoBehaviour
 			if (hit.gameObject.tag == "addTurretHoming")
 			{
 				UnityEngine.Object.Destroy(hit.gameObject);
-				AddTurret2();
+				AddTurretHoming();
 			}
 			if (hit.gameObject.tag == "enemy")
 			{
@@ -179,7 +179,7 @@ public class droneFlyCtrl : MonoBehaviour
 		turretCount++;
 	}
 
-	public virtual void AddTurret2()
+	public virtual void AddTurretHoming()
 	{
 		GameObject gameObject = null;
 		gameObject = (GameObject)UnityEngine.Object.Instantiate(prefab_turret_homing, base.transform.position, base.transform.rotation);
