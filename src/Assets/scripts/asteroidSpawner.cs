@@ -76,12 +76,11 @@ public class asteroidSpawner : MonoBehaviour
 	public virtual void Spawn()
 	{
 		GameObject prefab = spawnObj[UnityEngine.Random.Range(0, spawnObj.Length)];
-		GameObject result = null;
 		float x = base.transform.position.x + (float)UnityEngine.Random.Range(0, spawnRange_x);
 		float y = base.transform.position.y + (float)UnityEngine.Random.Range(0, spawnRange_y);
 		Vector3 position = new Vector3(x, y, base.transform.position.z + (float)UnityEngine.Random.Range(0, spawnRange_z));
 		float scale = UnityEngine.Random.Range(randomScaleMin, randomScaleMax);
-		result = (GameObject)UnityEngine.Object.Instantiate(prefab, position, base.transform.rotation);
+		GameObject result = (GameObject)UnityEngine.Object.Instantiate(prefab, position, base.transform.rotation);
 		if (result.tag == "level")
 		{
 			Vector3 localScale = result.transform.localScale;

@@ -154,25 +154,24 @@ public class droneFlyCtrl : MonoBehaviour
 
 	public virtual void AddTurret()
 	{
-		GameObject gameObject = null;
-		gameObject = (GameObject)UnityEngine.Object.Instantiate(prefab_turret, base.transform.position, base.transform.rotation);
-		gameObject.transform.parent = base.transform;
+		GameObject turret = (GameObject)UnityEngine.Object.Instantiate(prefab_turret, base.transform.position, base.transform.rotation);
+		turret.transform.parent = base.transform;
 		int pitch = UnityEngine.Random.Range(270, 450);
-		Quaternion rotation = gameObject.transform.rotation;
+		Quaternion rotation = turret.transform.rotation;
 		Vector3 eulerAngles = rotation.eulerAngles;
 		eulerAngles.x = pitch;
 		rotation.eulerAngles = eulerAngles;
-		gameObject.transform.rotation = rotation;
+		turret.transform.rotation = rotation;
 		int yaw = UnityEngine.Random.Range(-90, 90);
-		Quaternion rotation2 = gameObject.transform.rotation;
+		Quaternion rotation2 = turret.transform.rotation;
 		Vector3 eulerAngles2 = rotation2.eulerAngles;
 		eulerAngles2.y = yaw;
 		rotation2.eulerAngles = eulerAngles2;
-		gameObject.transform.rotation = rotation2;
+		turret.transform.rotation = rotation2;
 		if (turretCount >= 1)
 		{
 			float offset = (float)turretCount / 2.8f;
-			gameObject.transform.Translate(Vector3.forward * offset);
+			turret.transform.Translate(Vector3.forward * offset);
 		}
 		string message = "Turret Added!";
 		effectObj.StartEffect(message);
@@ -181,25 +180,24 @@ public class droneFlyCtrl : MonoBehaviour
 
 	public virtual void AddTurretHoming()
 	{
-		GameObject gameObject = null;
-		gameObject = (GameObject)UnityEngine.Object.Instantiate(prefab_turret_homing, base.transform.position, base.transform.rotation);
-		gameObject.transform.parent = base.transform;
+		GameObject turret = (GameObject)UnityEngine.Object.Instantiate(prefab_turret_homing, base.transform.position, base.transform.rotation);
+		turret.transform.parent = base.transform;
 		int pitch = UnityEngine.Random.Range(270, 450);
-		Quaternion rotation = gameObject.transform.rotation;
+		Quaternion rotation = turret.transform.rotation;
 		Vector3 eulerAngles = rotation.eulerAngles;
 		eulerAngles.x = pitch;
 		rotation.eulerAngles = eulerAngles;
-		gameObject.transform.rotation = rotation;
+		turret.transform.rotation = rotation;
 		int yaw = UnityEngine.Random.Range(-90, 90);
-		Quaternion rotation2 = gameObject.transform.rotation;
+		Quaternion rotation2 = turret.transform.rotation;
 		Vector3 eulerAngles2 = rotation2.eulerAngles;
 		eulerAngles2.y = yaw;
 		rotation2.eulerAngles = eulerAngles2;
-		gameObject.transform.rotation = rotation2;
+		turret.transform.rotation = rotation2;
 		if (turretCount >= 1)
 		{
 			float offset = (float)turretCount / 2.8f;
-			gameObject.transform.Translate(Vector3.forward * offset);
+			turret.transform.Translate(Vector3.forward * offset);
 		}
 		string message = "Turret Added!";
 		effectObj.StartEffect(message);
@@ -209,10 +207,9 @@ public class droneFlyCtrl : MonoBehaviour
 	public virtual void UpgradeArmor()
 	{
 		armorCount++;
-		GameObject gameObject = null;
-		gameObject = (GameObject)UnityEngine.Object.Instantiate(prefab_armor, base.transform.position, UnityEngine.Random.rotation);
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.Translate(Vector3.left * 1.1f);
+		GameObject armor = (GameObject)UnityEngine.Object.Instantiate(prefab_armor, base.transform.position, UnityEngine.Random.rotation);
+		armor.transform.parent = base.transform;
+		armor.transform.Translate(Vector3.left * 1.1f);
 		string message = "Armor Upgrade!";
 		effectObj.StartEffect(message);
 	}
