@@ -76,9 +76,9 @@ public class asteroidSpawner : MonoBehaviour
 	public virtual void Spawn()
 	{
 		GameObject prefab = spawnObj[UnityEngine.Random.Range(0, spawnObj.Length)];
-		float x = base.transform.position.x + (float)UnityEngine.Random.Range(0, spawnRange_x);
-		float y = base.transform.position.y + (float)UnityEngine.Random.Range(0, spawnRange_y);
-		Vector3 position = new Vector3(x, y, base.transform.position.z + (float)UnityEngine.Random.Range(0, spawnRange_z));
+		float x = base.transform.position.x + UnityEngine.Random.Range(0, spawnRange_x);
+		float y = base.transform.position.y + UnityEngine.Random.Range(0, spawnRange_y);
+		Vector3 position = new Vector3(x, y, base.transform.position.z + UnityEngine.Random.Range(0, spawnRange_z));
 		float scale = UnityEngine.Random.Range(randomScaleMin, randomScaleMax);
 		GameObject result = (GameObject)UnityEngine.Object.Instantiate(prefab, position, base.transform.rotation);
 		if (result.tag == "level")

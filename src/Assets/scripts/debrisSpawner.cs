@@ -50,9 +50,9 @@ public class debrisSpawner : MonoBehaviour
 
 	public virtual void Spawn()
 	{
-		float x = base.transform.position.x + (float)UnityEngine.Random.Range(0, spawnRange_x);
-		float y = base.transform.position.y + (float)UnityEngine.Random.Range(0, spawnRange_y);
-		Vector3 position = new Vector3(x, y, base.transform.position.z + (float)UnityEngine.Random.Range(0, spawnRange_z));
+		float x = base.transform.position.x + UnityEngine.Random.Range(0, spawnRange_x);
+		float y = base.transform.position.y + UnityEngine.Random.Range(0, spawnRange_y);
+		Vector3 position = new Vector3(x, y, base.transform.position.z + UnityEngine.Random.Range(0, spawnRange_z));
 		float scale = UnityEngine.Random.Range(1f, randomScaleMax);
 		GameObject result = (GameObject)UnityEngine.Object.Instantiate(debrisObj, position, UnityEngine.Random.rotation);
 		Vector3 localScale = result.transform.localScale;

@@ -42,10 +42,9 @@ public class droneFlyCtrl : MonoBehaviour
 
 	public virtual void FixedUpdate()
 	{
-		bool isOn = true;
 		if (gameCtrl.gameState == gameStates.playing)
 		{
-			base.transform.Translate(new Vector3(0f - forwardSpeed, 0f, 0f));
+			base.transform.Translate(new Vector3(-forwardSpeed, 0f, 0f));
 			if (Input.GetKey("space"))
 			{
 				base.rigidbody.AddRelativeForce(Vector3.up * upwardThrust);
@@ -60,7 +59,7 @@ public class droneFlyCtrl : MonoBehaviour
 		{
 			HyperSpeed();
 		}
-		else if (thrusters.emit == isOn)
+		else if (thrusters.emit)
 		{
 			thrusters.emit = false;
 		}
@@ -68,7 +67,6 @@ public class droneFlyCtrl : MonoBehaviour
 
 	public virtual void OnCollisionEnter(Collision col)
 	{
-		int instanceID = col.gameObject.GetInstanceID();
 		if (col.gameObject.tag == "level")
 		{
 			DeathEffects();
@@ -170,11 +168,10 @@ public class droneFlyCtrl : MonoBehaviour
 		turret.transform.rotation = rotation2;
 		if (turretCount >= 1)
 		{
-			float offset = (float)turretCount / 2.8f;
+			float offset = turretCount / 2.8f;
 			turret.transform.Translate(Vector3.forward * offset);
 		}
-		string message = "Turret Added!";
-		effectObj.StartEffect(message);
+		effectObj.StartEffect("Turret Added!");
 		turretCount++;
 	}
 
@@ -196,11 +193,10 @@ public class droneFlyCtrl : MonoBehaviour
 		turret.transform.rotation = rotation2;
 		if (turretCount >= 1)
 		{
-			float offset = (float)turretCount / 2.8f;
+			float offset = turretCount / 2.8f;
 			turret.transform.Translate(Vector3.forward * offset);
 		}
-		string message = "Turret Added!";
-		effectObj.StartEffect(message);
+		effectObj.StartEffect("Turret Added!");
 		turretCount++;
 	}
 
@@ -210,8 +206,7 @@ public class droneFlyCtrl : MonoBehaviour
 		GameObject armor = (GameObject)UnityEngine.Object.Instantiate(prefab_armor, base.transform.position, UnityEngine.Random.rotation);
 		armor.transform.parent = base.transform;
 		armor.transform.Translate(Vector3.left * 1.1f);
-		string message = "Armor Upgrade!";
-		effectObj.StartEffect(message);
+		effectObj.StartEffect("Armor Upgrade!");
 	}
 
 	public virtual void LoseArmor()
@@ -232,7 +227,7 @@ public class droneFlyCtrl : MonoBehaviour
 					transform.gameObject.AddComponent(typeof(Rigidbody));
 					UnityRuntimeServices.Update(enumerator, transform);
 				}
-				transform.transform.parent = null;
+				transform.parent = null;
 				UnityRuntimeServices.Update(enumerator, transform);
 				break;
 			}
