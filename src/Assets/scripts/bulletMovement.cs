@@ -32,7 +32,7 @@ public class bulletMovement : MonoBehaviour
 		{
 			base.transform.LookAt(target.position);
 		}
-		if (increaseSpeed && !(bulletSpeed >= maxSpeed))
+		if (increaseSpeed && bulletSpeed < maxSpeed)
 		{
 			bulletSpeed += speedIncrease;
 		}

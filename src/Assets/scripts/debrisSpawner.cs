@@ -33,7 +33,7 @@ public class debrisSpawner : MonoBehaviour
 
 	public virtual void FixedUpdate()
 	{
-		if (!(gameCtrl.gameState != gameStates.playing))
+		if (gameCtrl.gameState == gameStates.playing)
 		{
 			float targetX = player.position.x - posOffset_x;
 			Vector3 position = base.transform.position;

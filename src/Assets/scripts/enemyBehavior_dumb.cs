@@ -40,7 +40,7 @@ public class enemyBehavior_dumb : MonoBehaviour
 		if (gameCtrl.gameState == gameStates.playing || gameCtrl.gameState == gameStates.gameOver)
 		{
 			distToPlayer = Vector3.Distance(base.transform.position, player.position);
-			if (!(distToPlayer >= engageRange))
+			if (distToPlayer < engageRange)
 			{
 				base.transform.Translate(Vector3.forward * speed);
 				base.transform.LookAt(player.position);

@@ -40,7 +40,7 @@ public class enemyBehavior_groundTurret : MonoBehaviour
 		gameCtrl = (gameCtrl)GameObject.Find("00_gameCtrl").GetComponent("gameCtrl");
 		player = GameObject.Find("01_player").transform;
 		hp = (enemyHP)GetComponent("enemyHP");
-		if (!(base.transform.parent != null))
+		if (base.transform.parent == null)
 		{
 			return;
 		}
