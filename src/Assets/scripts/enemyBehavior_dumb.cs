@@ -1,7 +1,5 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class enemyBehavior_dumb : MonoBehaviour
@@ -64,7 +62,7 @@ public class enemyBehavior_dumb : MonoBehaviour
 			lastInstanceID = instanceID;
 			if (hit.gameObject.tag == "bullet")
 			{
-				int damage = RuntimeServices.UnboxInt32(UnityRuntimeServices.GetProperty(hit.gameObject.GetComponent("bulletMovement"), "bulletDamage"));
+				int damage = ((bulletMovement)hit.gameObject.GetComponent("bulletMovement")).bulletDamage;
 				hp.health -= damage;
 				UnityEngine.Object.Destroy(hit.gameObject);
 				if (hp.health <= 0)

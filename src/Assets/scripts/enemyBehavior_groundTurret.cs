@@ -73,7 +73,7 @@ public class enemyBehavior_groundTurret : MonoBehaviour
 			lastInstanceID = instanceID;
 			if (hit.gameObject.tag == "bullet")
 			{
-				int damage = RuntimeServices.UnboxInt32(UnityRuntimeServices.GetProperty(hit.gameObject.GetComponent("bulletMovement"), "bulletDamage"));
+				int damage = ((bulletMovement)hit.gameObject.GetComponent("bulletMovement")).bulletDamage;
 				hp.health -= damage;
 				UnityEngine.Object.Destroy(hit.gameObject);
 				if (hp.health <= 0)
@@ -102,7 +102,7 @@ public class enemyBehavior_groundTurret : MonoBehaviour
 				current = RuntimeServices.Coerce(current, typeof(Transform));
 			}
 			Transform transform = (Transform)current;
-			if (transform.gameObject.CompareTag("detachOnDeath") && RuntimeServices.EqualityOperator(transform.gameObject.GetComponent(typeof(Rigidbody)), false))
+			if (transform.gameObject.CompareTag("detachOnDeath") && transform.gameObject.GetComponent(typeof(Rigidbody)) == null)
 			{
 				transform.gameObject.AddComponent(typeof(Rigidbody));
 				UnityRuntimeServices.Update(enumerator, transform);
